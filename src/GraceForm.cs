@@ -45,6 +45,7 @@ namespace AutoStandby
 			this.ShowIcon = false;
 			this.ShowInTaskbar = false;
 			this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.TopMost = true;
 			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.GraceForm_FormClosed);
 			this.Shown += new System.EventHandler(this.GraceForm_Shown);
