@@ -14,7 +14,7 @@ namespace AutoStandby
 			{
 			}
 
-			public void Move(int x, int y)
+			public void MoveTo(int x, int y)
 			{
 				this.OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, x, y, 0));
 			}
@@ -30,6 +30,7 @@ namespace AutoStandby
 		{
 			Rectangle bounds = new Rectangle(5, 6, 70, 80);
 			using (GraceForm dark = new GraceForm(bounds, true, true, 0.1), light = new GraceForm(bounds, false, false, 0.1)) {
+				dark.Show();
 				Assert.Equal(bounds, dark.Bounds);
 				Assert.Equal(Color.Black, dark.BackColor);
 				Assert.NotNull(dark.BackgroundImage);
@@ -70,10 +71,10 @@ namespace AutoStandby
 		public void MovingElsewhereOrPressingAKeyEndsIdle()
 		{
 			using (Probe moved = new Probe(), pressed = new Probe()) {
-				moved.Move(3, 4);
-				moved.Move(3, 4);
+				moved.MoveTo(3, 4);
+				moved.MoveTo(3, 4);
 				Assert.True(moved.IsIdle());
-				moved.Move(5, 4);
+				moved.MoveTo(5, 4);
 				Assert.False(moved.IsIdle());
 				pressed.Press();
 				Assert.False(pressed.IsIdle());
